@@ -228,12 +228,11 @@ public class Dot : MonoBehaviour
                     winList.Clear();
 
                     // This diagonal goes up and to the right with a step of -6. The first pass,
-                    // with i = 0, counts this cell itself. The condition "> 0" never checks index
-                    // 0.
+                    // with i = 0, counts this cell itself.
                     int count = coloumNo;
                     for(int i = 0 ; i <= 6 ; i++){
                         count++;
-                        if(count >= 0 && count <= 7 && seq - (7 * i) + i > 0 && seq - (7 * i) + i < GameManager.instance.dots.Count){
+                        if(count >= 0 && count <= 7 && seq - (7 * i) + i >= 0 && seq - (7 * i) + i < GameManager.instance.dots.Count){
                             if(GameManager.instance.dots[seq - (7 * i) + i].tag == GameManager.instance.CurrentPlayer.ToString()){
                             winCount++;
                             winList.Add(GameManager.instance.dots[seq - (7 * i) + i]);
@@ -250,7 +249,7 @@ public class Dot : MonoBehaviour
                      // at i = 1 so this cell is not counted twice.
                      for(int i = 1 ; i <= 6 ; i++){
                         count--;
-                        if(count >= 0 && count <= 7 && seq + (7 * i) - i > 0 && seq + (7 * i) - i < GameManager.instance.dots.Count){
+                        if(count >= 0 && count <= 7 && seq + (7 * i) - i >= 0 && seq + (7 * i) - i < GameManager.instance.dots.Count){
                             if(GameManager.instance.dots[seq + (7 * i) - i].tag == GameManager.instance.CurrentPlayer.ToString()){
                             winCount++;
                             winList.Add(GameManager.instance.dots[seq + (7 * i) - i]);
@@ -276,7 +275,7 @@ public class Dot : MonoBehaviour
                         // including this cell. Here count is decremented after the test.
                         for(int i = 0 ; i <= 6 ; i++){
                             
-                            if(count >= 0 && count <= 7 && seq - (7 * i) - i > 0 && seq - (7 * i) - i < GameManager.instance.dots.Count){
+                            if(count >= 0 && count <= 7 && seq - (7 * i) - i >= 0 && seq - (7 * i) - i < GameManager.instance.dots.Count){
                                 if(GameManager.instance.dots[seq - (7 * i) - i].tag == GameManager.instance.CurrentPlayer.ToString()){
                                 winCount++;
                                 winList.Add(GameManager.instance.dots[seq - (7 * i) - i]);
@@ -293,7 +292,7 @@ public class Dot : MonoBehaviour
                         // example, from seq 9 it visits 17, 25 and so on.
                         for(int i = 1 ; i <= 6 ; i++){
                             count++;
-                            if(count >= 0 && count <= 7 && seq + (7 * i) + i > 0 && seq + (7 * i) + i < GameManager.instance.dots.Count){
+                            if(count >= 0 && count <= 6 && seq + (7 * i) + i >= 0 && seq + (7 * i) + i < GameManager.instance.dots.Count){
                                 if(GameManager.instance.dots[seq + (7 * i) + i].tag == GameManager.instance.CurrentPlayer.ToString()){
                                 winCount++;
                                 winList.Add(GameManager.instance.dots[seq + (7 * i) + i]);

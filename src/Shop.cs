@@ -150,6 +150,7 @@ public class Shop : MonoBehaviour
                         int ringTotal = PlayerPrefs.GetInt(GameKey.kPrefRing, 0);
                         ringTotal += 99;
                         PlayerPrefs.SetInt(GameKey.kPrefRing, ringTotal);
+                        GameManager.instance.AddRing(0);
                     }
                     break;                
             }
