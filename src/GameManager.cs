@@ -389,8 +389,10 @@ public class GameManager : MonoBehaviour
     }
     void WinPanelContent() 
     {
-        winPanel.transform.GetChild(4).gameObject.SetActive(true);
-        winPanel.transform.GetChild(5).gameObject.SetActive(true);
+        // The winning cells' copies stand first among the panel's children, so they are skipped.
+        int copies = winPanel.GetComponentsInChildren<Dot>().Length;
+        winPanel.transform.GetChild(copies + 4).gameObject.SetActive(true);
+        winPanel.transform.GetChild(copies + 5).gameObject.SetActive(true);
         RateMyGame.instance.AskForReview();
     }
 
