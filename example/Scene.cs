@@ -214,6 +214,10 @@ public class Scene
         return true;
     }
 
+    /// <summary>A cell is lit by its outline or by the border sprite.</summary>
+    public static bool Lit(Dot d) => d.GetComponentInChildren<Outline>().enabled
+        || d.transform.GetChild(0).GetComponent<Image>().sprite?.name.StartsWith("border") == true;
+
     /// <summary>The screen as text: panels, texts, dice and the board.</summary>
     public string Show()
     {
@@ -243,10 +247,9 @@ public class Scene
             for (int i = 0; i < game.dots.Count; i++)
             {
                 Dot d = game.dots[i];
-                Image cell = d.transform.GetChild(0).GetComponent<Image>(), ring = d.transform.GetChild(0).GetChild(0).GetComponent<Image>();
-                bool lit = d.GetComponentInChildren<Outline>().enabled || (cell.sprite?.name.StartsWith("border") ?? false);
+                Image ring = d.transform.GetChild(0).GetChild(0).GetComponent<Image>();
                 string mark = !ring.enabled ? "." : ring.sprite.name == "ring0" ? "X" : ring.sprite.name == "ring1" ? "O" : "t";
-                s.Append((i % 7 == 0 ? $"{i,4}:" : "") + $"{d.number,4}{mark}{(lit ? "*" : " ")}" + (i % 7 == 6 ? "\n" : ""));
+                s.Append((i % 7 == 0 ? $"{i,4}:" : "") + $"{d.number,4}{mark}{(Lit(d) ? "*" : " ")}" + (i % 7 == 6 ? "\n" : ""));
             }
         }
         if (help.helpPanelInGame.activeSelf)

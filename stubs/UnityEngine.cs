@@ -275,13 +275,8 @@ namespace UnityEngine
             if (o is Component c)
             {
                 c.destroyed = true;
+                Apply(c.gameObject);
                 c.gameObject.components.Remove(c);
-                if (c is MonoBehaviour b && b.isOn)
-                {
-                    b.isOn = false;
-                    Stop(b, null);
-                    Send(b, "OnDisable");
-                }
                 return;
             }
             var g = (GameObject)o;

@@ -66,11 +66,7 @@ public class GameTests
     static string Count(Image button) => Text(button.transform.GetChild(1));
     static bool Shown(Transform t) => t.gameObject.activeSelf;
 
-    /// <summary>Lit by the outline or by the border sprite.</summary>
-    static bool Lit(Dot d) => d.GetComponentInChildren<Outline>().enabled
-        || d.transform.GetChild(0).GetComponent<Image>().sprite?.name.StartsWith("border") == true;
-
-    static int[] LitCells() => Enumerable.Range(0, Game.dots.Count).Where(i => Lit(Game.dots[i])).ToArray();
+    static int[] LitCells() => Enumerable.Range(0, Game.dots.Count).Where(i => Scene.Lit(Game.dots[i])).ToArray();
 
     [Fact]
     public void LaunchGrantsRingsOnceAndCountsEachLaunch()
