@@ -86,16 +86,19 @@ public class GameManager : MonoBehaviour
 
     private void Start()
     {
-        // The first launch grants 35 rings and 2 of each special ring; later launches just reload
-        // the saved count.
+        // The first launch grants 35 rings and 2 of each special ring (test mode keeps the 50 set in
+        // Awake); later launches just reload the saved count.
         if (!PlayerPrefsX.GetBool(GameKey.kPrefFirstOpenGame, default(bool)))
         {
             PlayerPrefsX.SetBool(GameKey.kPrefFirstOpenGame, true);
             AddRing(35);
-            PlayerPrefs.SetInt(GameKey.kPrefDestroyerRing, 2);
-            PlayerPrefs.SetInt(GameKey.kPrefExtraRing, 2);
-            PlayerPrefs.SetInt(GameKey.kPrefManipulaterRing, 2);
-            PlayerPrefs.SetInt(GameKey.kPrefTrapRing, 2);
+            if (!Test)
+            {
+                PlayerPrefs.SetInt(GameKey.kPrefDestroyerRing, 2);
+                PlayerPrefs.SetInt(GameKey.kPrefExtraRing, 2);
+                PlayerPrefs.SetInt(GameKey.kPrefManipulaterRing, 2);
+                PlayerPrefs.SetInt(GameKey.kPrefTrapRing, 2);
+            }
         }
         else
         {

@@ -82,11 +82,11 @@ public class GameTests
         Launch(prefs: prefs);
         Assert.Equal(("35", "1", 2), (Game.ringText.text, Count(Ui.dImage), PlayerPrefs.GetInt(GameKey.kPrefTotalGameCounter)));
 
-        // Test mode wipes the prefs, so every launch is a first one.
+        // Test mode wipes the prefs, so every launch is a first one, and keeps 50 of each special ring.
         Scene.testMode = true;
         Launch(prefs: prefs);
         Scene.testMode = false;
-        Assert.Equal(("35", "2", 1), (Game.ringText.text, Count(Ui.dImage), PlayerPrefs.GetInt(GameKey.kPrefTotalGameCounter)));
+        Assert.Equal(("35", "50", 1), (Game.ringText.text, Count(Ui.dImage), PlayerPrefs.GetInt(GameKey.kPrefTotalGameCounter)));
         File.Delete(prefs);
     }
 
