@@ -88,7 +88,7 @@ public class GameManager : MonoBehaviour
     {
         // The first launch grants 35 rings and 2 of each special ring (test mode keeps the 50 set in
         // Awake); later launches just reload the saved count.
-        if (!PlayerPrefsX.GetBool(GameKey.kPrefFirstOpenGame, default(bool)))
+        if (!PlayerPrefsX.GetBool(GameKey.kPrefFirstOpenGame, false))
         {
             PlayerPrefsX.SetBool(GameKey.kPrefFirstOpenGame, true);
             AddRing(35);
