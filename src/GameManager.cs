@@ -28,7 +28,7 @@ public class GameManager : MonoBehaviour
     /// caps cover every dot made in this instance's life.
     /// </summary>
     [System.NonSerialized]
-    public int two, three, four, five, six, seven, eight, nine, ten, eleone, twelve;
+    public int two, three, four, five, six, seven, eight, nine, ten, eleven, twelve;
 
     public int diceNo;
     private int dice_1;
@@ -529,9 +529,9 @@ public class GameManager : MonoBehaviour
                         break;
                     case 11:
                         {
-                            if (eleone < 4)
+                            if (eleven < 4)
                             {
-                                eleone++;
+                                eleven++;
                             }
                             else continue;
                         }
@@ -639,9 +639,9 @@ public class GameManager : MonoBehaviour
                         break;
                     case 11:
                         {
-                            if (eleone <= 3)
+                            if (eleven <= 3)
                             {
-                                eleone++;
+                                eleven++;
                             }
                             else continue;
                         }
