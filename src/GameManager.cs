@@ -412,21 +412,21 @@ public class GameManager : MonoBehaviour
         ringText.text = _ring.ToString();
     }
 
-    public bool CheckSuffincientRing(int _Row)
+    public bool CheckSufficientRing(int _Row)
     {
-        bool isSuffisunt = false;
+        bool isSufficient = false;
         // Integer division halves the row count, so 5 rows need (5/2)*7 = 14 rings and 1 row needs
         // none.
         if (ring < ((_Row / 2) * 7))
         {
-            isSuffisunt = false;
+            isSufficient = false;
         }
         else
         {
-            isSuffisunt = true;
+            isSufficient = true;
         }
 
-        return isSuffisunt;
+        return isSufficient;
     }
 
     /// <summary>

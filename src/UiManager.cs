@@ -104,7 +104,7 @@ public class UiManager : MonoBehaviour
 
         // Row and Coloum need 6 rings and Advance needs 7. Each count matches the number passed to
         // LoadGame.
-        if (GameManager.instance.CheckSuffincientRing(6) == false)
+        if (GameManager.instance.CheckSufficientRing(6) == false)
         {
             ShowRewardVideoPopUp();
             return;
@@ -130,7 +130,7 @@ public class UiManager : MonoBehaviour
             return;
         }
 
-        if (GameManager.instance.CheckSuffincientRing(6) == false)
+        if (GameManager.instance.CheckSufficientRing(6) == false)
         {
             ShowRewardVideoPopUp();
             return;
@@ -154,7 +154,7 @@ public class UiManager : MonoBehaviour
             return;
         }
 
-        if (GameManager.instance.CheckSuffincientRing(7) == false)
+        if (GameManager.instance.CheckSufficientRing(7) == false)
         {
             ShowRewardVideoPopUp();
             return;
