@@ -269,12 +269,12 @@ public class UiManager : MonoBehaviour
         // Any special highlight is cleared first, then reapplied only if this ring is now
         // selected. Destroyer and Manipulator act on dots tagged "1", Extra and Trap on untagged
         // dots.
-        HighLightDiceNoOnBoardForSecialRing(false, "1");
+        HighLightDiceNoOnBoardForSpecialRing(false, "1");
 
         if (GameManager.instance.ringType == RingType.Destroyer)
         {
             dImage.color = Color.grey;
-            HighLightDiceNoOnBoardForSecialRing(true, "1");
+            HighLightDiceNoOnBoardForSpecialRing(true, "1");
         }
 
         // Advances the help only during help, and only until its special-ring step is complete.
@@ -308,12 +308,12 @@ public class UiManager : MonoBehaviour
             eImage.transform.parent.GetChild(i).GetComponent<Image>().color = Color.white;
         }
 
-        HighLightDiceNoOnBoardForSecialRing(false, "Untagged");
+        HighLightDiceNoOnBoardForSpecialRing(false, "Untagged");
 
         if (GameManager.instance.ringType == RingType.ExtraRing)
         {
             eImage.color = Color.grey;
-            HighLightDiceNoOnBoardForSecialRing(true, "Untagged");
+            HighLightDiceNoOnBoardForSpecialRing(true, "Untagged");
         }
 
         if (GameManager.instance.help.isHelpOn == true && GameManager.instance.help.isSpecialRingHelpComplete == false)
@@ -344,12 +344,12 @@ public class UiManager : MonoBehaviour
             mImage.transform.parent.GetChild(i).GetComponent<Image>().color = Color.white;
         }
 
-        HighLightDiceNoOnBoardForSecialRing(false, "1");
+        HighLightDiceNoOnBoardForSpecialRing(false, "1");
 
         if (GameManager.instance.ringType == RingType.Manipulator)
         {
             mImage.color = Color.grey;
-            HighLightDiceNoOnBoardForSecialRing(true, "1");
+            HighLightDiceNoOnBoardForSpecialRing(true, "1");
         }
 
         if (GameManager.instance.help.isHelpOn == true && GameManager.instance.help.isSpecialRingHelpComplete == false)
@@ -381,12 +381,12 @@ public class UiManager : MonoBehaviour
             tImage.transform.parent.GetChild(i).GetComponent<Image>().color = Color.white;
         }
 
-        HighLightDiceNoOnBoardForSecialRing(false, "Untagged");
+        HighLightDiceNoOnBoardForSpecialRing(false, "Untagged");
 
         if (GameManager.instance.ringType == RingType.Trap)
         {
             tImage.color = Color.grey;
-            HighLightDiceNoOnBoardForSecialRing(true, "Untagged");
+            HighLightDiceNoOnBoardForSpecialRing(true, "Untagged");
         }
 
         if (GameManager.instance.help.isHelpOn == true && GameManager.instance.help.isSpecialRingHelpComplete == false)
@@ -406,7 +406,7 @@ public class UiManager : MonoBehaviour
     /// the list, and the dice highlight returns. Sprites are indexed by number - 2, so a dot
     /// numbered 2 uses index 0.
     /// </summary>
-    void HighLightDiceNoOnBoardForSecialRing(bool isFocus, string _tag)
+    void HighLightDiceNoOnBoardForSpecialRing(bool isFocus, string _tag)
     {
         if (isFocus)
         {
