@@ -177,14 +177,14 @@ public class Dot : MonoBehaviour
             }
             
         } else if (GameManager.instance.mode == Mode.Coloum) {
-            int coloumNo = seq % 7;
+            int columnNo = seq % 7;
 
             // Six rows are scanned in this column. For example, column 3 gives indices 3, 10, 17,
             // 24, 31, 38.
             for (int i = 0; i < 6; i++) {
-                if (GameManager.instance.dots[coloumNo + (7 * i)].tag == GameManager.instance.CurrentPlayer.ToString ()) {
+                if (GameManager.instance.dots[columnNo + (7 * i)].tag == GameManager.instance.CurrentPlayer.ToString ()) {
                     winCount++;
-                    winList.Add (GameManager.instance.dots[coloumNo + (7 * i)]);
+                    winList.Add (GameManager.instance.dots[columnNo + (7 * i)]);
                 }
 
             }
@@ -209,13 +209,13 @@ public class Dot : MonoBehaviour
                 winCount = 0;
                 winList.Clear();
 
-                int coloumNo = seq % 7;
+                int columnNo = seq % 7;
 
                  // This scans seven rows, while Coloum mode scans six.
                  for (int i = 0; i <= 6; i++) {
-                    if (GameManager.instance.dots[coloumNo + (7 * i)].tag == GameManager.instance.CurrentPlayer.ToString ()) {
+                    if (GameManager.instance.dots[columnNo + (7 * i)].tag == GameManager.instance.CurrentPlayer.ToString ()) {
                         winCount++;
-                        winList.Add (GameManager.instance.dots[coloumNo + (7 * i)]);
+                        winList.Add (GameManager.instance.dots[columnNo + (7 * i)]);
                     }
                 }   
 
@@ -229,7 +229,7 @@ public class Dot : MonoBehaviour
 
                     // This diagonal goes up and to the right with a step of -6. The first pass,
                     // with i = 0, counts this cell itself.
-                    int count = coloumNo;
+                    int count = columnNo;
                     for(int i = 0 ; i <= 6 ; i++){
                         count++;
                         if(count >= 0 && count <= 7 && seq - (7 * i) + i >= 0 && seq - (7 * i) + i < GameManager.instance.dots.Count){
@@ -244,7 +244,7 @@ public class Dot : MonoBehaviour
                         
                     }
 
-                    count = coloumNo;
+                    count = columnNo;
                      // The same diagonal going down and to the left with a step of +6. It starts
                      // at i = 1 so this cell is not counted twice.
                      for(int i = 1 ; i <= 6 ; i++){
@@ -270,7 +270,7 @@ public class Dot : MonoBehaviour
                         winCount = 0;
                         winList.Clear();
 
-                        count = coloumNo;
+                        count = columnNo;
                         // The other diagonal, going up and to the left with a step of -8,
                         // including this cell. Here count is decremented after the test.
                         for(int i = 0 ; i <= 6 ; i++){
@@ -287,7 +287,7 @@ public class Dot : MonoBehaviour
                             count--;
                         }
 
-                        count = coloumNo;
+                        count = columnNo;
                         // The same diagonal going down and to the right with a step of +8. For
                         // example, from seq 9 it visits 17, 25 and so on.
                         for(int i = 1 ; i <= 6 ; i++){
